@@ -1,0 +1,9 @@
+namespace errorValueCheck
+{
+    struct Sample
+    {
+        public double latencyData;
+        public string[] singleData;
+    }
+
+}
