@@ -407,6 +407,12 @@ namespace errorValueCheck
 
             //コンストラクタでコンパレータを作る
             public MyComparer(int column) { columnData = column; }
+
+            //指定した列の値で比較する
+            public int Compare(T[] x, T[] y)
+            {
+                return x[columnData].CompareTo(y[columnData]);
+            }
         }
 
         //すでにあるファイルをリネームする
