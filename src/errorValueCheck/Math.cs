@@ -14,7 +14,7 @@ namespace errorValueCheck
             errorIndex.Clear();
             List<double> latencyDataArray = new List<double>();
 
-            for (var i = groupNumMin; i < groupNumMax; i++)
+            for (var i = groupNumMin; i <= groupNumMax; i++)
             {
                 double latencyData =  Convert.ToDouble(data[i][latency]);
                 latencyDataArray.Add(System.Math.Log(latencyData));

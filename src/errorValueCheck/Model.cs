@@ -42,7 +42,7 @@ namespace errorValueCheck
             for (int i = 0; i < asie.Count; i++)
             {
                 //入力ファイルから切り出した単語をdatagridviewで繰り返し処理をする
-                for (int j = startIndex; j < endIndex; j++)
+                for (int j = startIndex; j <= endIndex; j++)
                 {
                     //入力ファイルの行と計算結果の行が一致した場合
                     if (j == asie[i])
@@ -154,11 +154,11 @@ namespace errorValueCheck
             for (int i = 0; i < group.Length; i+=2)
             {
                 //二次元配列を分類した列毎に並び替え
-                Array.Sort(arrList, group[i], group[i + 1] - group[i]
+                Array.Sort(arrList, group[i], group[i + 1] - group[i] + 1
                     , new MyComparer<string>((latencyColumn.SelectedIndex)));
 
                 //リスト構造体を分類した列毎に並び替え
-                aaa.Sort(group[i], group[i + 1] - group[i], new MyComparer2());
+                aaa.Sort(group[i], group[i + 1] - group[i] + 1, new MyComparer2());
             }
 
             //入力ファイルを格納した二次元リストを削除する
