@@ -464,12 +464,14 @@ namespace errorValueCheck
         private void btnOutput_MouseDown(object sender, MouseEventArgs e)
         {
             outPutError = false;
+            //goFlagはGOボタンが設定した値のまま残す
+            bool inputFlag = goFlag;
             if (mainCtl.GoFormInputError(
                 this.txtInputPash.Text,
                 this.tbKValue.Text,
                 this.cmbGroup,
                 this.cmbLatency,
-                ref goFlag
+                ref inputFlag
             ))
             {
                 outPutError = true;
@@ -484,12 +486,14 @@ namespace errorValueCheck
             if (e.KeyCode == Keys.Enter)
             {
                 outPutError = false;
+                //goFlagはGOボタンが設定した値のまま残す
+                bool inputFlag = goFlag;
                 if (mainCtl.GoFormInputError(
                     this.txtInputPash.Text,
                     this.tbKValue.Text,
                     this.cmbGroup,
                     this.cmbLatency,
-                    ref goFlag
+                    ref inputFlag
                 ))
                 {
                     outPutError = true;

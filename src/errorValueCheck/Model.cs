@@ -211,7 +211,7 @@ namespace errorValueCheck
         //誤り値の出力
         public void writeErrorFile(DataGridView dgv, string outPash, string fileName)
         {
-            string path = outPash + @"\" + $"{fileName}_error.csv";
+            string path = Path.Combine(outPash, $"{fileName}_error.csv");
 
             this.creatBak(path);
 
