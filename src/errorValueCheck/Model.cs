@@ -248,7 +248,7 @@ namespace errorValueCheck
         public void writeMidFile(DataGridView dgv,
             string outPash, string fileName, string extension)
         {
-            string path = outPash + @"\" + $"{fileName}_mid{extension}";
+            string path = Path.Combine(outPash, $"{fileName}_mid{extension}");
 
             this.creatBak(path);
 
@@ -314,8 +314,8 @@ namespace errorValueCheck
             //比較用の値はデータグリッドの1列目に書き込まれている。
             string width = "";
 
-            //datagridviewの最初の列が１という値の場合
-            if (dgv.Rows[j].Cells[0].Value.ToString() == "1")
+            //datagridviewの最初の列が１またはチェックされた値の場合
+            if (Convert.ToBoolean(dgv.Rows[j].Cells[0].Value))
             {
                 //次のリストをスコープした
                 List<string> two = new List<string>();
