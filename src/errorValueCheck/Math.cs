@@ -47,6 +47,8 @@ namespace errorValueCheck
 
         private double getPercentile(List<double> dataList, double percentile)
         {
+            //呼び出し元のリストの並びは行の位置を表すので、コピーを並び替える
+            dataList = new List<double>(dataList);
             dataList.Sort();
             double result;
 

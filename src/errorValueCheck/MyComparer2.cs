@@ -11,7 +11,7 @@ namespace errorValueCheck
             //latencyの値を比較
             return
             (
-                (int)x.latencyData - (int)y.latencyData
+                x.latencyData.CompareTo(y.latencyData)
             );
         }
     }

@@ -91,6 +91,21 @@ namespace errorValueCheck.Tests
         public void GoListsEachGroupsOutliers()
         {
             Assert.Equal(new[] { "13,A,3000", "12,B,5000" }, Go(Data));
+
+            //整数部が同じ反応時間も小数まで比べて並べる
+            string text = "id,cond,rt\n1,A,1000.9\n2,A,1000.3\n3,A,1000.1\n4,A,1000.2\n5,A,1000.2\n6,A,1000.8\n"
+                + "7,A,1000.1\n8,A,1000.3\n9,A,1000.2\n10,A,1000.4\n11,A,1000.3\n";
+            Assert.Equal(new[] { "6,A,1000.8", "1,A,1000.9" }, Go(text));
+        }
+
+        [Fact]
+        public void AbnormalityValueNamesTheRowsOfAnUnsortedGroup()
+        {
+            string[][] data = { new[] { "500" }, new[] { "3000" }, new[] { "510" }, new[] { "490" }, new[] { "505" } };
+            List<int> errorIndex = new List<int>();
+
+            Assert.True(new Math().GetAbnormalityValue(data, 0, 4, 0, 1.5, errorIndex));
+            Assert.Equal(new[] { 1 }, errorIndex);
         }
 
         [Fact]
