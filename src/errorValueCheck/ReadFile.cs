@@ -88,6 +88,12 @@ namespace errorValueCheck
                 return new string[] { "error", "指定されたファイルを開いているアプリケーションを閉じてください" };
             }
 
+            //ファイルが空の場合
+            if (oneFileLine.Count == 0)
+            {
+                return new string[] { "error", "指定されたファイルは空です" };
+            }
+
             //読み込んだファイルを配列に変換し、返値に
             return oneFileLine.ToArray();
         }    

@@ -85,6 +85,11 @@ namespace errorValueCheck.Tests
 
             Assert.Equal(new[] { "id", "cond", "rt" }, group.Items.Cast<string>());
             Assert.Equal(new[] { "id", "cond", "rt" }, latency.Items.Cast<string>());
+
+            //空のファイルは読み込めない理由をエラーで知らせる
+            ComboBox empty = new ComboBox();
+            Assert.Equal(new[] { "エラー" }, CloseBoxes(() => ctl.SelectColumn(empty, Write("empty.csv", ""))));
+            Assert.Empty(empty.Items);
         }
 
         [Fact]
