@@ -221,8 +221,8 @@ namespace errorValueCheck
             //datagridviewの行数を取り出す
             int rowsCount = dgv.Rows.Count;
 
-            //誤り値と正常値のヘッダーを書き込む
-            sw.WriteLine($"{cn.rf.OneFileLine[0]}");
+            //誤り値と正常値のヘッダーを行と同じくカンマ区切りで書き込む
+            sw.WriteLine(String.Join(",", cn.rf.OneFileLine[0].Split(',', '\t')));
 
             //1行ずつ資料を書き込んでいく   
             for (int i = 0; i < rowsCount; i++)

@@ -163,10 +163,12 @@ namespace errorValueCheck.Tests
             }
         }
 
-        [Fact]
-        public void OutputWritesErrorAndMidFilesIntoTheChosenFolder()
+        [Theory]
+        [InlineData(",")]
+        [InlineData("\t")]
+        public void OutputWritesErrorAndMidFilesIntoTheChosenFolder(string separator)
         {
-            Go(Data);
+            Go(Data.Replace(",", separator));
             string outDir = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
             //すべて選択を外してから、13の行だけグリッドでチェックする（チェックするとtrueが入る）
             ctl.CheckSelectAll(new CheckBox(), dgv);
@@ -175,12 +177,13 @@ namespace errorValueCheck.Tests
             mdl.writeErrorFile(dgv, outDir, "data");
             mdl.writeMidFile(dgv, outDir, "data", ".csv");
 
+            //誤り値のファイルはタブ区切りの入力でもカンマで区切る
             Assert.Equal(new[] { "id,cond,rt", "13,A,3000", "12,B,5000" },
                 File.ReadAllLines(Path.Combine(outDir, "data_error.csv")));
             string[] mid = File.ReadAllLines(Path.Combine(outDir, "data_mid.csv"));
-            Assert.Equal("id,cond,rt", mid[0]);
+            Assert.Equal("id,cond,rt".Replace(",", separator), mid[0]);
             Assert.Equal(Enumerable.Range(1, 12),
-                mid.Skip(1).Where(l => l != "").Select(l => int.Parse(l.Split(',')[0])).OrderBy(i => i));
+                mid.Skip(1).Where(l => l != "").Select(l => int.Parse(l.Split(separator[0])[0])).OrderBy(i => i));
         }
 
         [Fact]
