@@ -20,7 +20,7 @@ namespace errorValueCheck
         private string[][] arrList;
 
         //計算に使うデータを格納するList
-        private List<Sample> aaa = new List<Sample>();
+        private List<Sample> samples = new List<Sample>();
 
         //コンストラクタでコントローラーのインスタンスを引数に受け取る
         public Model(Controller c) { cn = c; }
@@ -35,17 +35,14 @@ namespace errorValueCheck
         public void writeDataGridView(DataGridView d, List<int> writeLine
             , string[][] sortData, int startIndex, int endIndex)
         {
-            //ローカル関数スコープでリストを初期化
-            List<int> asie = new List<int>(writeLine);
-
             //入力ファイルから切り出した単語を配列で繰り返し処理をする。
-            for (int i = 0; i < asie.Count; i++)
+            for (int i = 0; i < writeLine.Count; i++)
             {
                 //入力ファイルから切り出した単語をdatagridviewで繰り返し処理をする
                 for (int j = startIndex; j <= endIndex; j++)
                 {
                     //入力ファイルの行と計算結果の行が一致した場合
-                    if (j == asie[i])
+                    if (j == writeLine[i])
                     {
                         //行数を増しする
                         d.Rows.Add();
@@ -78,7 +75,7 @@ namespace errorValueCheck
             counter = 0;
 
             //計算に使うデータのリストを初期化
-            aaa.Clear();
+            samples.Clear();
 
             //ファイルから切り出した二次元配列を初期化
             if (arrList != null)
@@ -147,7 +144,7 @@ namespace errorValueCheck
                 sample.latencyData = Convert.ToDouble(arrList[i][latencyColumn.SelectedIndex]);
                 
                 //データを格納したリストに追加する
-                aaa.Add(sample);
+                samples.Add(sample);
             }
 
             //反応時間のグループを二個ずつ取り出す
@@ -158,20 +155,20 @@ namespace errorValueCheck
                     , new MyComparer<string>((latencyColumn.SelectedIndex)));
 
                 //リスト構造体を分類した列毎に並び替え
-                aaa.Sort(group[i], group[i + 1] - group[i] + 1, new MyComparer2());
+                samples.Sort(group[i], group[i + 1] - group[i] + 1, new MyComparer2());
             }
 
             //入力ファイルを格納した二次元リストを削除する
             twoList.Clear();
 
             //Sample構造体を格納したListを二次元リストに書き換える
-            for (int i = 0; i < aaa.Count; i++)
+            for (int i = 0; i < samples.Count; i++)
             {
                 //単語を写す一時的なリスト
                 List<string> samplewords = new List<string>();
 
                 //構造体の中から１行分の単語を取り出す
-                string[] sampleWords = aaa[i].singleData;
+                string[] sampleWords = samples[i].singleData;
 
                 //1行分の単語の分繰り返し
                 for (int j = 0; j < sampleWords.Length; j++)
@@ -393,7 +390,7 @@ namespace errorValueCheck
         }
 
         //反応時間の差で比較する
-        private static int CompareByID(Sample a, Sample b)
+        private static int CompareByLatency(Sample a, Sample b)
         {
             return Convert.ToInt16(a.latencyData - b.latencyData);
         }
