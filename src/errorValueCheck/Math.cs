@@ -20,7 +20,7 @@ namespace errorValueCheck
                 latencyDataArray.Add(System.Math.Log(latencyData));
             }
 
-            var median = MathNet.Numerics.Statistics.Statistics.Median(latencyDataArray);
+            var median = Statistics.Median(latencyDataArray);
             var q1 = getPercentile(latencyDataArray, 25);
             if(q1 == 0)
             {
@@ -31,15 +31,15 @@ namespace errorValueCheck
             var outlierMin = median - k * iqr;
             var outlierMax = median + k * iqr;
 
-            int i2 = groupNumMin;
+            int row = groupNumMin;
             for (int i = 0; i < latencyDataArray.Count; i++)
             {
 
                 if (latencyDataArray[i] >= outlierMax || latencyDataArray[i] < outlierMin)
                 {
-                    errorIndex.Add(i2);
+                    errorIndex.Add(row);
                 }
-                i2++;
+                row++;
             }
 
             return true;
