@@ -55,7 +55,7 @@ namespace errorValueCheck
         {
             //文字コードが0から9、バックスペース、ピリオドのみ受け付ける。それ以外は入力不可
             if ((e.KeyChar < (char)Keys.D0 || (char)Keys.D9 < e.KeyChar)
-                && e.KeyChar != 8 && e.KeyChar != '.')
+                && e.KeyChar != (char)Keys.Back && e.KeyChar != '.')
             {
                 e.Handled = true;
             }
