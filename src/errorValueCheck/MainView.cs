@@ -390,8 +390,6 @@ namespace errorValueCheck
 
         private void btnGo_Click(object sender, EventArgs e)
         {
-            var group = this.cmbGroup.SelectedIndex;
-
             if (goFlag == false) return;
             {
                 this.Cursor = System.Windows.Forms.Cursors.WaitCursor;

@@ -126,7 +126,7 @@ namespace errorValueCheck
             arrList = twoList.Select(a => a.ToArray()).ToArray();
 
             //選択されたカラムを元に反応時間の分類をするために並び替えをしている
-            Array.Sort(arrList, new MyComparer<string>((groupColumn.SelectedIndex)));
+            Array.Sort(arrList, new MyComparer<string>(groupColumn.SelectedIndex));
 
             //並び替えを行った配列から、反応時間の分類を取り出す
             int[] group = this.generateGroup(groupColumn.SelectedIndex, arrList);
@@ -152,7 +152,7 @@ namespace errorValueCheck
             {
                 //二次元配列を分類した列毎に並び替え
                 Array.Sort(arrList, group[i], group[i + 1] - group[i] + 1
-                    , new MyComparer<string>((latencyColumn.SelectedIndex)));
+                    , new MyComparer<string>(latencyColumn.SelectedIndex));
 
                 //リスト構造体を分類した列毎に並び替え
                 samples.Sort(group[i], group[i + 1] - group[i] + 1, new MyComparer2());
@@ -224,17 +224,15 @@ namespace errorValueCheck
             //1行ずつ資料を書き込んでいく   
             for (int i = 0; i < rowsCount; i++)
             {
-                List<string> width = new List<string>();
+                List<string> cells = new List<string>();
 
                 for (int j = 1; j < dgv.Columns.Count; j++)
                 {
-                    width.Add(dgv[j, i].Value.ToString());
+                    cells.Add(dgv[j, i].Value.ToString());
                 }
 
-                string[] twoList = width.ToArray();
-
                 //１行分の配列をストリームに追加
-                string dataline = String.Join(",", twoList);
+                string dataline = String.Join(",", cells);
                 sw.WriteLine(dataline);
             }
 
@@ -258,7 +256,7 @@ namespace errorValueCheck
                 //datagridviewの行数を取り出す
                 int rowsCount = dgv.Rows.Count;
 
-                sw.WriteLine($"{cn.rf.OneFileLine[0]}");
+                sw.WriteLine(cn.rf.OneFileLine[0]);
 
                 //入力ファイル行数
                 for (int j = 0; j < arrList.Length; j++)
@@ -309,30 +307,27 @@ namespace errorValueCheck
         private string dataLine(DataGridView dgv, int j , int dataType)
         {
             //比較用の値はデータグリッドの1列目に書き込まれている。
-            string width = "";
+            string line = "";
 
             //datagridviewの最初の列が１またはチェックされた値の場合
             if (Convert.ToBoolean(dgv.Rows[j].Cells[0].Value))
             {
                 //次のリストをスコープした
-                List<string> two = new List<string>();
+                List<string> cells = new List<string>();
 
                 //最初のチェックボックス列以外をforで取り出す
                 for (int i = 1; i < dgv.Columns.Count; i++)
                 {
-                    two.Add(dgv.Rows[j].Cells[i].Value.ToString());
+                    cells.Add(dgv.Rows[j].Cells[i].Value.ToString());
                 }
 
-                //リストを配列に変換する
-                string[] width2 = two.ToArray();
-
-                //配列の中身を文字列に結合する
-                for (int k = 0; k < width2.Length; k++)
+                //リストの中身を文字列に結合する
+                for (int k = 0; k < cells.Count; k++)
                 {
-                    width = width + width2[k] + this.getDataType(dataType);
+                    line = line + cells[k] + this.getDataType(dataType);
                 }
             }
-            return width;
+            return line;
         }
 
         private string getDataType(int dataType)
@@ -396,7 +391,7 @@ namespace errorValueCheck
         }
 
         //書き込みファイルを指定した列で分類するクラス
-        protected partial class MyComparer<T> : System.Collections.Generic.IComparer<T[]>
+        protected partial class MyComparer<T> : IComparer<T[]>
             where T : IComparable
         {
             //比較する列

@@ -41,17 +41,17 @@ namespace errorValueCheck
             OneFileLine = this.readFile(inputPash);
 
             //値のアドレスのコピーだと元の値が変わってしまうので配列の値のコピーを使う
-            string[] width = new string[OneFileLine.Length];
-            OneFileLine.CopyTo(width, 0);
+            string[] lines = new string[OneFileLine.Length];
+            OneFileLine.CopyTo(lines, 0);
 
             //読み取れない場合
-            if (width[0] == "error")
+            if (lines[0] == "error")
             {
-                return width;
+                return lines;
             }
 
             //ヘッダーをカンマとタブで区切る
-            string[] heder = width[0].Split(',', '\t');
+            string[] heder = lines[0].Split(',', '\t');
             return heder;
         }
 
@@ -64,7 +64,7 @@ namespace errorValueCheck
             {
                 //StreamReaderでファイルを開く
                 StreamReader cReader =
-                    new StreamReader($"{inputPash}", System.Text.Encoding.Default);
+                    new StreamReader(inputPash, System.Text.Encoding.Default);
 
                 //最後までファイルを読み込む
                 while (cReader.EndOfStream == false)
