@@ -8,7 +8,7 @@ using System.IO;
 namespace errorValueCheck
 {
     //おもに計算をしているクラス
-    partial class Model
+    class Model
     {
         //コントローラーのインスタンスcontrollerを入れる変数
         private Controller cn;
@@ -391,7 +391,7 @@ namespace errorValueCheck
         }
 
         //書き込みファイルを指定した列で分類するクラス
-        protected partial class MyComparer<T> : IComparer<T[]>
+        protected class MyComparer<T> : IComparer<T[]>
             where T : IComparable
         {
             //比較する列
